@@ -1,0 +1,3 @@
+using System;
+
+new Host(Console.Out).Run(Console.In);
