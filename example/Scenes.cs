@@ -104,7 +104,7 @@ public static class Scenes
         Box("Hole1", -4, 0, 1, 1, "Hole");
         Box("Hole2", 4, -3, 1, 1, "Hole");
         Laser("LaserEmitter1", new Vector3(-9, 4, 0), 0, false, 0);
-        Laser("LaserEmitter2", new Vector3(9, -5, 0), 160, true, 200);
+        Laser("LaserEmitter2", new Vector3(9, -5, 0), 165, true, 200);
 
         Vector2[] spots = { new Vector2(6, 0), new Vector2(-7, -4), new Vector2(7, 4.5f), new Vector2(-6, 2), new Vector2(2, -4) };
         for (int i = 0; i < spots.Length; i++)
