@@ -7,13 +7,13 @@ using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
 
     public class InputControl
     {
         internal InputControl(string path) => this.path = path;
 
-        public string path { get; }
+        internal string path { get; }
     }
 
     public sealed class Keyboard
