@@ -64,14 +64,14 @@ namespace UnityEngine
         /// <summary>The physics step: each body moves by its velocity, then its trigger contacts are updated.</summary>
         internal static void Simulate()
         {
-            List<Collider2D> colliders = Colliders().ToList();
             foreach (Rigidbody2D body in Engine.Objects.SelectMany(g => g.GetComponents<Rigidbody2D>()).ToList())
             {
                 GameObject owner = body.gameObject;
                 owner.transform.position += (Vector3)(body.linearVelocity * Time.deltaTime);
+                // Taken per body, so what an earlier body's triggers changed is seen.
+                List<Collider2D> colliders = Colliders().ToList();
                 List<Collider2D> own = colliders.Where(c => c.gameObject == owner).ToList();
-                List<Collider2D> touching = colliders.Where(c => c.enabled && c.gameObject != owner && c.gameObject.activeInHierarchy
-                    && own.Any(o => Overlap(o.Corners(), c.Corners()))).ToList();
+                List<Collider2D> touching = colliders.Where(c => c.gameObject != owner && own.Any(o => Overlap(o.Corners(), c.Corners()))).ToList();
                 foreach (Collider2D other in touching.Where(c => !body.contacts.Contains(c)))
                 {
                     body.contacts.Add(other);

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -22,12 +23,15 @@ public abstract class Session
             host.Execute(command);
     }
 
-    /// <summary>Runs frames until the host prints the text, at most for the given seconds.</summary>
-    protected bool RunUntil(string text, float seconds)
+    /// <summary>Runs frames until the host prints the text, at most for the given seconds, doing eachFrame before each.</summary>
+    protected bool RunUntil(string text, float seconds, Action eachFrame = null)
     {
         int from = Printed.Length;
         for (int i = 0; i < seconds / Time.deltaTime && !Printed.Substring(from).Contains(text); i++)
+        {
+            eachFrame?.Invoke();
             Run("wait 0.02");
+        }
         return Printed.Substring(from).Contains(text);
     }
 
@@ -41,17 +45,16 @@ public abstract class Session
     /// <summary>Steers the player onto the object until the text is printed; the player then stops.</summary>
     protected bool WalkInto(string name, string text, float seconds = 30)
     {
-        int from = Printed.Length;
-        for (int i = 0; i < seconds / Time.deltaTime && !Printed.Substring(from).Contains(text); i++)
+        bool reached = RunUntil(text, seconds, () =>
         {
             Vector3 gap = At(name) - At("Player");
             // A contact that did not count (ghost mode) lasts until the player steps off and back on.
             if (Mathf.Abs(gap.x) < 0.79f && Mathf.Abs(gap.y) < 0.79f)
                 gap = gap * -1;
-            Run($"move {gap.x} {gap.y}", "wait 0.02");
-        }
+            Run($"move {gap.x} {gap.y}");
+        });
         Run("move 0 0");
-        return Printed.Substring(from).Contains(text);
+        return reached;
     }
 
     /// <summary>Walks into Hole1 and waits out the fall, respawn and fade-in.</summary>
