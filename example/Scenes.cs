@@ -128,7 +128,6 @@ public static class Scenes
         BoxCollider2D trigger = beam.AddComponent<BoxCollider2D>();
         trigger.size = new Vector2(1, 0.2f);
         trigger.offset = new Vector2(0.5f, 0);
-        trigger.enabled = false;
         Set(emitter.AddComponent<LaserEmitter>(), "wallLayer", (LayerMask)(1 << WallLayer), "laserSprite", beamRenderer, "laserBeam", beam.transform,
             "beamRenderer", beamRenderer, "beamTrigger", trigger, "isRotateActive", sweeps, "startAngle", angle, "endAngle", endAngle, "rotationSpeed", 0.2f);
     }

@@ -215,11 +215,14 @@ public class CharacterController2D : MonoBehaviour
         {
             elapsed += blinkInterval;
             visible = !visible;
-            spriteRenderer.color = new Color(1f, 1f, 1f, visible ? 1f : 0.3f);
+            // While a fall and its fade-in hold the player, they set the alpha.
+            if (canMove)
+                spriteRenderer.color = new Color(1f, 1f, 1f, visible ? 1f : 0.3f);
             yield return new WaitForSeconds(blinkInterval);
         }
 
-        spriteRenderer.color = new Color(1f, 1f, 1f, 1f);
+        if (canMove)
+            spriteRenderer.color = new Color(1f, 1f, 1f, 1f);
         ghostMode = false;
     }
 

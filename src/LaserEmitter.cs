@@ -38,8 +38,10 @@ public class LaserEmitter : MonoBehaviour
     {
         activeTime = Random.Range(2, 3);
         cooldownTime = Random.Range(2, 4);
-        // The first activation comes after one full cooldown.
+        // The first activation comes after one full cooldown, with the beam hidden and its trigger off.
         laserSprite.enabled = false;
+        beamRenderer.enabled = false;
+        beamTrigger.enabled = false;
         timer = cooldownTime;
     }
 
@@ -51,9 +53,8 @@ public class LaserEmitter : MonoBehaviour
         {
             if (timer <= 0f)
             {
-                // Deactivation hides laserSprite while activation shows beamRenderer; they only
-                // stay in step if both fields reference the same renderer.
                 laserSprite.enabled = false;
+                beamRenderer.enabled = false;
                 beamTrigger.enabled = false;
                 isActive = false;
                 timer = cooldownTime;

@@ -61,6 +61,8 @@ public class GameTests : Session
         StartGame();
         LaserEmitter beam = Get<LaserEmitter>("LaserEmitter1");
         Transform sweeper = Get<Transform>("LaserEmitter2");
+        // The first cooldown: the beam is neither shown nor live.
+        Assert.False(beam.beamTrigger.enabled || beam.laserSprite.enabled);
         Shock();
         Assert.True(beam.beamTrigger.enabled && beam.laserSprite.enabled);
         Assert.Contains("sound Electricity", Printed);
